@@ -30,7 +30,7 @@ Host.Body("viewer's cloaked drone", TeamIndex.Player, viewer.master).gameObject.
 OutlineHighlight outline = Host.Camera(viewer.master);
 outline.OnPreRender();
 Console.WriteLine("Outlines:");
-foreach((Renderer renderer, Color color) in outline.highlights) Console.WriteLine($"  {renderer.gameObject.name}: #{ColorUtility.ToHtmlStringRGB(color)}");
+foreach((Renderer renderer, Color color) in outline.highlights) Console.WriteLine($"  {renderer.gameObject.name}: #{Hex(color)}");
 
 CheckBoxOption outlineAllies = (CheckBoxOption)ModSettingsManager.options[2];
 outlineAllies.Value = false;
@@ -42,21 +42,19 @@ Console.WriteLine("Pings:");
 foreach(CharacterBody target in new[] { drone, teammateDrone, enemy }) {
     PingIndicator ping = Host.Ping(viewer.gameObject, target.gameObject);
     string shown = ping.defaultPingGameObjects[0].activeInHierarchy ? "default" : "enemy";
-    Console.WriteLine($"  {Chat.log[^1]} (ping #{ColorUtility.ToHtmlStringRGB(ping.pingColor)}, text #{ColorUtility.ToHtmlStringRGB(ping.pingText.color)}, {shown} parts)");
+    Console.WriteLine($"  {Chat.log[^1]} (ping #{Hex(ping.pingColor)}, text #{Hex(ping.pingText.color)}, {shown} parts)");
 }
 
 Console.WriteLine("Genesis Loop:");
-foreach(CharacterBody body in new[] { drone, enemy }) {
-    ChargeState charge = new ChargeState { attachedBody = body, chargeVfxInstance = Host.Nova("charge"), areaIndicatorVfxInstance = Host.Nova("area") };
-    charge.OnEnter();
-    Console.WriteLine($"  {body.name}'s charge: {Host.Looks(charge.chargeVfxInstance)}");
-}
-EffectComponent explosion = Host.Nova("explosion").AddComponent<EffectComponent>();
-explosion.effectIndex = Host.NovaIndex;
-foreach(CharacterBody body in new[] { drone, enemy }) {
-    explosion.effectData = new EffectData { rootObject = body.gameObject };
-    explosion.Reset();
-    Console.WriteLine($"  explosion on {body.name}: {Host.Looks(explosion.gameObject)}");
+foreach(CharacterBody body in new[] { drone, enemy }) Console.WriteLine($"  {body.name}'s charge: {Looks(Host.Charge(body).chargeVfxInstance)}");
+EffectComponent explosion = Host.Effect(Host.NovaIndex);
+foreach(CharacterBody body in new[] { drone, enemy }) Console.WriteLine($"  explosion on {body.name}: {Looks(Host.Explode(explosion, body))}");
+
+string Hex(Color color) => ColorUtility.ToHtmlStringRGB(color);
+
+string Looks(GameObject nova) {
+    (Color particles, Color light, Material material, bool screenTint) = Host.Looks(nova);
+    return $"particles #{Hex(particles)}, light #{Hex(light)}, tint #{Hex(material.GetColor(Host.TintColor))}, screen tint {(screenTint ? "on" : "off")}";
 }
 
 /// <summary>
@@ -143,11 +141,30 @@ public static class Host {
         return nova;
     }
 
-    public static string Looks(GameObject nova) {
-        string Hex(Color color) => "#" + ColorUtility.ToHtmlStringRGB(color);
-
-        return $"particles {Hex(nova.GetComponentsInChildren<ParticleSystem>(true)[0].main.startColor.color)}, light {Hex(nova.GetComponentsInChildren<Light>(true)[0].color)}, "
-            + $"tint {Hex(nova.GetComponentsInChildren<Renderer>(true)[0].sharedMaterials[0].GetColor(TintColor))}, "
-            + $"screen tint {(nova.GetComponentsInChildren<PostProcessVolume>(true)[0].enabled ? "on" : "off")}";
+    public static ChargeState Charge(CharacterBody body) {
+        ChargeState charge = new ChargeState { attachedBody = body, chargeVfxInstance = Nova("charge"), areaIndicatorVfxInstance = Nova("area") };
+        charge.OnEnter();
+        return charge;
     }
+
+    public static EffectComponent Effect(EffectIndex index) {
+        EffectComponent effect = Nova("explosion").AddComponent<EffectComponent>();
+        effect.effectIndex = index;
+        return effect;
+    }
+
+    /// <summary>
+    /// The pooled effect goes off again, on <paramref name="body"/>.
+    /// </summary>
+    public static GameObject Explode(EffectComponent effect, CharacterBody body) {
+        effect.effectData = new EffectData { rootObject = body.gameObject };
+        effect.Reset();
+        return effect.gameObject;
+    }
+
+    /// <summary>
+    /// The particle and light colors, the material and whether the screen tint is on.
+    /// </summary>
+    public static (Color particles, Color light, Material material, bool screenTint) Looks(GameObject nova) => (nova.GetComponentsInChildren<ParticleSystem>(true)[0].main.startColor.color,
+        nova.GetComponentsInChildren<Light>(true)[0].color, nova.GetComponentsInChildren<Renderer>(true)[0].sharedMaterials[0], nova.GetComponentsInChildren<PostProcessVolume>(true)[0].enabled);
 }

@@ -7,11 +7,11 @@ using System.Reflection;
 
 namespace UnityEngine {
     public enum HideFlags { None = 0, DontUnloadUnusedAsset = 32 }
-    public enum TextureFormat { RGBA32 = 4 }
+    public enum TextureFormat { RGBA32 }
     public enum TextureWrapMode { Repeat, Clamp }
     public enum FilterMode { Point, Bilinear }
     public enum RenderTextureFormat { ARGB32 }
-    public enum RenderTextureReadWrite { Default, Linear, sRGB }
+    public enum RenderTextureReadWrite { sRGB }
     public enum GradientMode { Blend, Fixed }
     public enum ParticleSystemGradientMode { Color, Gradient, TwoColors, TwoGradients, RandomColor }
 
@@ -261,7 +261,8 @@ namespace UnityEngine {
     /// Holds its pixels, row by row from the bottom.
     /// </summary>
     public class Texture : Object {
-        public int width, height, mipmapCount = 1;
+        public int width, height;
+        public readonly int mipmapCount = 1;
         public TextureWrapMode wrapMode;
         public FilterMode filterMode;
         internal Color[] pixels = new Color[0];
@@ -270,10 +271,7 @@ namespace UnityEngine {
     }
 
     public sealed class Texture2D : Texture {
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) {
-            Resize(width, height);
-            if(mipChain) mipmapCount = (int)Math.Log(Math.Max(width, height), 2) + 1;
-        }
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) => Resize(width, height);
 
         /// <summary>
         /// Takes the PNG's width and height from its header; nothing renders here, so no pixels are decoded.
