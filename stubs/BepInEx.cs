@@ -54,10 +54,9 @@ namespace BepInEx.Configuration {
     }
 
     public class ConfigDefinition {
-        public string Section { get; }
         public string Key { get; }
 
-        public ConfigDefinition(string section, string key) => (Section, Key) = (section, key);
+        public ConfigDefinition(string section, string key) => Key = key;
     }
 
     public abstract class ConfigEntryBase {

@@ -1,5 +1,8 @@
 using RiskOfOptions;
 using RiskOfOptions.Options;
+using System.Collections;
+using System.Reflection;
+using System.Runtime.Loader;
 using UnityEngine;
 using Xunit;
 
@@ -26,6 +29,19 @@ namespace AllyClarity.Tests {
                 teammateColor.Value = new Color(0.45f, 0.8f, 1f);
                 allyPings.Value = true;
             }
+        }
+
+        [Fact]
+        public void WithoutRiskOfOptionsThePluginLoadsAndRegistersNothingThere() {
+            // A second copy of the plugin and the stand-ins, whose static state starts empty: Risk of Options isn't installed there.
+            AssemblyLoadContext fresh = new AssemblyLoadContext(null);
+            Assembly stubs = fresh.LoadFromAssemblyPath(typeof(GameObject).Assembly.Location);
+            Type plugin = fresh.LoadFromAssemblyPath(typeof(AllyClarityPlugin).Assembly.Location).GetType(typeof(AllyClarityPlugin).FullName);
+
+            object gameObject = Activator.CreateInstance(stubs.GetType(typeof(GameObject).FullName), "BepInEx_Manager", null);
+            gameObject.GetType().GetMethod("AddComponent").MakeGenericMethod(plugin).Invoke(gameObject, null);
+
+            Assert.Empty((IList)stubs.GetType(typeof(ModSettingsManager).FullName).GetField("options").GetValue(null));
         }
     }
 }
