@@ -48,8 +48,8 @@ namespace AllyClarity.Hooks {
             CharacterMaster viewerMaster = cameraRig.localUserViewer.cachedMaster;
 
             List<CharacterModel> models = InstanceTracker.GetInstancesList<CharacterModel>();
-            for(int j = 0; j < models.Count; j++) {
-                CharacterModel model = models[j];
+            for(int i = 0; i < models.Count; i++) {
+                CharacterModel model = models[i];
 
                 CharacterBody body = model.body;
                 // Players are excluded, so only summons and unowned allies are outlined.
@@ -60,7 +60,7 @@ namespace AllyClarity.Hooks {
 
                 // A model already highlighted by the game keeps that highlight instead of getting
                 // a second outline.
-                if(model.TryGetComponent<Highlight>(out Highlight highlight) && highlight.enabled && highlight.isOn) continue;
+                if(model.TryGetComponent(out Highlight highlight) && highlight.enabled && highlight.isOn) continue;
 
                 Color color = AllyUtil.GetColor(body, viewerMaster);
 
