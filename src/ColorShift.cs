@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Rendering;
 using static UnityEngine.ParticleSystem;
 
 namespace AllyClarity {
@@ -39,11 +38,11 @@ namespace AllyClarity {
         /// Apply this shift to <paramref name="color"/>: keep its alpha, scale its saturation and value by the target's, and move its hue by the target's offset.
         /// </summary>
         public Color Apply(Color color) {
-            Color.RGBToHSV(color, out float hue, out float chroma, out float bright);
+            Color.RGBToHSV(color, out float hue, out float colorSaturation, out float colorValue);
 
             // Repeat wraps the hue into 0 to 1, so a hue of 0.9 plus an offset of 0.3 becomes 0.2
             // rather than 1.2.
-            Color shifted = Color.HSVToRGB(Mathf.Repeat(hue + hueOffset, 1f), chroma * saturation, bright * value);
+            Color shifted = Color.HSVToRGB(Mathf.Repeat(hue + hueOffset, 1f), colorSaturation * saturation, colorValue * value);
             // RGBToHSV drops alpha, so it is copied back by hand.
             shifted.a = color.a;
 
